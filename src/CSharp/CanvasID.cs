@@ -1,0 +1,12 @@
+public enum CanvasID
+{
+    Game,
+    MainMenu,
+    GameUI,
+    GameOverWon,
+    GameOverLost,
+    QuitingGame,
+    SubmitScore,
+    HighscoreList,
+    Tutorial,
+}
