@@ -631,6 +631,7 @@ public class GameManager : MonoBehaviour
 
         GameObject newBall = Instantiate(ballPrefab) as GameObject;
         newBall.GetComponent<Image>().sprite = ballSprites[ballID];
+        newBall.GetComponent<BallScript>().ballID = ballID;
         newBall.transform.parent = canvases[0].transform;
         newBall.GetComponent<RectTransform>().anchoredPosition = newPos;
         newBall.GetComponent<RectTransform>().rotation = Quaternion.Euler(0, 0, Random.Range(0, 360));
