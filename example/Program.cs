@@ -195,7 +195,12 @@ public static class Scene
     {
         GameObject created = new GameObject(name);
         created.transform.parent = parent.transform;
-        return created.AddComponent<T>();
+        T component = created.AddComponent<T>();
+        if (component is Image image)
+        {
+            image.sprite = new Sprite { name = name }; // blank placeholder
+        }
+        return component;
     }
 
     private static Text[] Texts(string name, GameObject parent)

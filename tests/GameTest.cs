@@ -1,18 +1,31 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// each test starts the game through example/'s scene, with its own PlayerPrefs and a fresh engine
+// each test starts the game through example/'s scene, with its own PlayerPrefs and a fresh engine;
+// the high-score requests go through http_proxy to a free local port, where HighscoreTests start the server
 public abstract class GameTest : IDisposable
 {
+    protected static int serverPort;
     protected GameManager manager;
     protected StringWriter output = new StringWriter();
     private TextWriter console = Console.Out;
+
+    static GameTest()
+    {
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        serverPort = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + serverPort);
+    }
 
     protected GameTest()
     {

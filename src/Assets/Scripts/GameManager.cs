@@ -285,10 +285,12 @@ public class GameManager : MonoBehaviour
 
     public void ballVsBallHit()
     {
+        audioSources[1].PlayOneShot(ballVsBallSounds[Random.Range(0, ballVsBallSounds.Length)]);
     }
 
     public void ballVsWallHit()
     {
+        audioSources[1].PlayOneShot(ballVsWallSounds[Random.Range(0, ballVsWallSounds.Length)]);
     }
 
     private void updateMusic()
