@@ -14,6 +14,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected static int serverPort;
+    protected HighscoreServer server;
     protected GameManager manager;
     protected StringWriter output = new StringWriter();
     private TextWriter console = Console.Out;
@@ -38,6 +39,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Console.SetOut(console);
+        server?.Stop();
         File.Delete(PlayerPrefs.path);
     }
 
@@ -68,6 +70,15 @@ public abstract class GameTest : IDisposable
     protected static BallScript[] Balls(string sprite = null)
     {
         return UnityEngine.Object.FindObjectsOfType<BallScript>().Where(b => sprite == null || SpriteOf(b) == sprite).ToArray();
+    }
+
+    // plays a round until the balls freeze: the marked ones first, then the normal ones
+    protected BallScript[] PlayUntilFrozen()
+    {
+        Run("press playButtonClicked");
+        BallScript[] balls = Balls("ball_track").Concat(Balls("ball_normal")).ToArray();
+        Run("wait 10.1");
+        return balls;
     }
 
     protected void Click(Component ball)

@@ -27,10 +27,9 @@ public class RoundTests : GameTest
     public void FindingEveryTrackBallScoresAndLeadsToAFasterLevel()
     {
         Start();
-        Run("press mediumButtonClicked", "press playButtonClicked");
-        BallScript[] track = Balls("ball_track");
+        Run("press mediumButtonClicked");
         float speed = manager.ballSpeed;
-        Run("wait 10.1");
+        BallScript[] track = PlayUntilFrozen();
 
         Click(track[0]);
         Assert.Equal("ball_found", SpriteOf(track[0]));
@@ -55,14 +54,11 @@ public class RoundTests : GameTest
     public void AWrongBallRevealsTheTrackBallsAndLosesWithoutAServer()
     {
         Start();
-        Run("press playButtonClicked");
-        BallScript track = Balls("ball_track")[0];
-        BallScript wrong = Balls("ball_normal")[0];
-        Run("wait 10.1");
+        BallScript[] balls = PlayUntilFrozen();
 
-        Click(wrong);
-        Assert.Equal("ball_wrong", SpriteOf(wrong));
-        Assert.Equal("ball_found", SpriteOf(track));
+        Click(balls[1]);
+        Assert.Equal("ball_wrong", SpriteOf(balls[1]));
+        Assert.Equal("ball_found", SpriteOf(balls[0]));
         Run("wait 0.1");
         Assert.Equal(new[] { "Game", "GameOverLost" }, ActiveCanvases());
         Assert.Equal("0", manager.lostPointsText.text);
