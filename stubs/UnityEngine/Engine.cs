@@ -39,7 +39,7 @@ namespace UnityEngine
             }
         }
 
-        // one frame of 1/60 s: FixedUpdate and physics, Start and Update, then coroutines
+        // one frame of 1/60 s: Start once, FixedUpdate and physics, Update, then coroutines
         public static void Step()
         {
             Time.frameCount++;
@@ -71,7 +71,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (method == "Update" && !behaviour.started)
+                if (!behaviour.started)
                 {
                     behaviour.started = true;
                     behaviour.Call("Start");

@@ -93,7 +93,7 @@ namespace UnityEngine
         public bool freezeRotation;
     }
 
-    public class Collider2D : Component
+    public abstract class Collider2D : Component
     {
         public bool enabled = true;
         public Vector2 offset;
@@ -101,7 +101,7 @@ namespace UnityEngine
         internal Vector2 centre => transform.anchoredPosition + offset;
 
         // the point of this collider nearest to p (p itself when inside)
-        internal virtual Vector2 Closest(Vector2 p) => centre;
+        internal abstract Vector2 Closest(Vector2 p);
     }
 
     public class CircleCollider2D : Collider2D

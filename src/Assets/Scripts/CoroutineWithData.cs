@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class CoroutineWithData
 {
-    public Coroutine coroutine { get; private set; }
+    public Coroutine coroutine;
     public object result;
     private IEnumerator target;
 
