@@ -198,7 +198,7 @@ public static class Scene
         T component = created.AddComponent<T>();
         if (component is Image image)
         {
-            image.sprite = new Sprite { name = name }; // blank placeholder
+            image.sprite = Sprites(name)[0]; // blank placeholder
         }
         return component;
     }
