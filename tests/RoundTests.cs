@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -54,16 +55,19 @@ public class RoundTests : GameTest
     public void AWrongBallRevealsTheTrackBallsAndLosesWithoutAServer()
     {
         Start();
+        Run("press musicButtonClicked");
         BallScript[] balls = PlayUntilFrozen();
 
         Click(balls[1]);
+        Click(balls[2]);
         Assert.Equal("ball_wrong", SpriteOf(balls[1]));
         Assert.Equal("ball_found", SpriteOf(balls[0]));
         Run("wait 0.1");
         Assert.Equal(new[] { "Game", "GameOverLost" }, ActiveCanvases());
         Assert.Equal("0", manager.lostPointsText.text);
         Assert.Equal("| easy mode", manager.lostGameModeText.text);
-        Assert.Contains("sound: lost", output.ToString());
+        Assert.Single(output.ToString().Split(Environment.NewLine), "sound: lost");
+        Assert.Equal(0f, manager.GetComponent<AudioSource>().volume);
     }
 
     [Fact]

@@ -43,6 +43,8 @@ public class StartTests : GameTest
         AudioSource[] sources = manager.GetComponents<AudioSource>();
         Assert.Equal("music_off", SpriteOf(manager.musicButton));
         Assert.Equal(new[] { 0f, 0f }, new[] { sources[0].volume, sources[1].volume });
+        Run("press playButtonClicked", "wait 0.5");
+        Assert.Equal(0f, sources[0].volume);
         Run("press musicButtonClicked");
         Assert.Equal("music_on", SpriteOf(manager.musicButton));
         Assert.Equal(new[] { 1f, 1f }, new[] { sources[0].volume, sources[1].volume });

@@ -450,7 +450,7 @@ public class GameManager : MonoBehaviour
         float timer = 1;
         while (timer > 0)
         {
-            audioSources[0].volume = timer;
+            audioSources[0].volume = timer * musicEnabled;
             timer -= Time.deltaTime;
             yield return null;
         }
@@ -462,7 +462,7 @@ public class GameManager : MonoBehaviour
         float timer = 0;
         while (timer < 1)
         {
-            audioSources[0].volume = timer;
+            audioSources[0].volume = timer * musicEnabled;
             timer += Time.deltaTime;
             yield return null;
         }
@@ -846,6 +846,7 @@ public class GameManager : MonoBehaviour
 
     IEnumerator gameOver()
     {
+        gamePhase = 2; //no more clicks while waiting for the lowest score
         //WEBHIGH
         CoroutineWithData cd = new CoroutineWithData(this, getLowestScore());
         yield return cd.coroutine;
