@@ -338,17 +338,17 @@ public class GameManager : MonoBehaviour
         gamePhase = 1;
 
         //reactivate main menu
-        canvases[0].gameObject.SetActive(true);
-        canvases[1].gameObject.SetActive(true);
+        canvases[(int)CanvasID.Game].gameObject.SetActive(true);
+        canvases[(int)CanvasID.MainMenu].gameObject.SetActive(true);
 
         //deactivate others
-        canvases[2].gameObject.SetActive(false);
-        canvases[3].gameObject.SetActive(false);
-        canvases[4].gameObject.SetActive(false);
-        canvases[5].gameObject.SetActive(false);
-        canvases[6].gameObject.SetActive(false);
-        canvases[7].gameObject.SetActive(false);
-		canvases[8].gameObject.SetActive(false);
+        canvases[(int)CanvasID.GameUI].gameObject.SetActive(false);
+        canvases[(int)CanvasID.GameOverWon].gameObject.SetActive(false);
+        canvases[(int)CanvasID.GameOverLost].gameObject.SetActive(false);
+        canvases[(int)CanvasID.QuitingGame].gameObject.SetActive(false);
+        canvases[(int)CanvasID.SubmitScore].gameObject.SetActive(false);
+        canvases[(int)CanvasID.HighscoreList].gameObject.SetActive(false);
+		canvases[(int)CanvasID.Tutorial].gameObject.SetActive(false);
 
 
         sequence = 0;
@@ -367,8 +367,8 @@ public class GameManager : MonoBehaviour
     {
         gamePhase = 5;
 
-        canvases[5].gameObject.SetActive(true);
-        canvases[2].gameObject.SetActive(false);
+        canvases[(int)CanvasID.QuitingGame].gameObject.SetActive(true);
+        canvases[(int)CanvasID.GameUI].gameObject.SetActive(false);
 
         Time.timeScale = 0;
     }
@@ -377,8 +377,8 @@ public class GameManager : MonoBehaviour
     {
         gamePhase = 0;
 
-        canvases[5].gameObject.SetActive(false);
-        canvases[2].gameObject.SetActive(true);
+        canvases[(int)CanvasID.QuitingGame].gameObject.SetActive(false);
+        canvases[(int)CanvasID.GameUI].gameObject.SetActive(true);
 
         Time.timeScale = 1;
     }
@@ -422,8 +422,8 @@ public class GameManager : MonoBehaviour
 
     public void tutorialButtonClicked()
     {
-        canvases[1].gameObject.SetActive(false);
-        canvases[8].gameObject.SetActive(true);
+        canvases[(int)CanvasID.MainMenu].gameObject.SetActive(false);
+        canvases[(int)CanvasID.Tutorial].gameObject.SetActive(true);
     }
 
     public void playButtonClicked() /*actual level*/
@@ -433,12 +433,12 @@ public class GameManager : MonoBehaviour
         resetScore();
 
         gamePhase = 0;
-        canvases[1].gameObject.SetActive(false);
-        canvases[0].gameObject.SetActive(true);
-        canvases[2].gameObject.SetActive(true);
+        canvases[(int)CanvasID.MainMenu].gameObject.SetActive(false);
+        canvases[(int)CanvasID.Game].gameObject.SetActive(true);
+        canvases[(int)CanvasID.GameUI].gameObject.SetActive(true);
 
-        canvases[3].gameObject.SetActive(false);
-        canvases[4].gameObject.SetActive(false);
+        canvases[(int)CanvasID.GameOverWon].gameObject.SetActive(false);
+        canvases[(int)CanvasID.GameOverLost].gameObject.SetActive(false);
         levelPopup.SetActive(false);
 
         StartCoroutine(turnOffMusic());
@@ -634,7 +634,7 @@ public class GameManager : MonoBehaviour
         GameObject newBall = Instantiate(ballPrefab) as GameObject;
         newBall.GetComponent<Image>().sprite = ballSprites[ballID];
         newBall.GetComponent<BallScript>().ballID = ballID;
-        newBall.transform.parent = canvases[0].transform;
+        newBall.transform.parent = canvases[(int)CanvasID.Game].transform;
         newBall.GetComponent<RectTransform>().anchoredPosition = newPos;
         newBall.GetComponent<RectTransform>().rotation = Quaternion.Euler(0, 0, Random.Range(0, 360));
         newBall.GetComponent<RectTransform>().localScale = new Vector3(scale, scale, scale);
@@ -779,7 +779,7 @@ public class GameManager : MonoBehaviour
         Vector2 ballPos = thisBall.GetComponent<RectTransform>().anchoredPosition;
         ballPos *= scale;
         GameObject scoreGO = Instantiate(scorePrefab) as GameObject;
-        scoreGO.transform.parent = canvases[2].transform;
+        scoreGO.transform.parent = canvases[(int)CanvasID.GameUI].transform;
         scoreGO.GetComponent<RectTransform>().anchoredPosition = ballPos;
 
         float maxScale = 2.5f;
@@ -856,8 +856,8 @@ public class GameManager : MonoBehaviour
         if (realScore > lowestScore)
         {
             gamePhase = 3;
-            canvases[2].gameObject.SetActive(false);
-            canvases[3].gameObject.SetActive(true);
+            canvases[(int)CanvasID.GameUI].gameObject.SetActive(false);
+            canvases[(int)CanvasID.GameOverWon].gameObject.SetActive(true);
 
             wonPointsText.text = realScore.ToString();
             wonGameModeText.text = gameModeText();
@@ -866,8 +866,8 @@ public class GameManager : MonoBehaviour
         else
         {
             gamePhase = 4;
-            canvases[2].gameObject.SetActive(false);
-            canvases[4].gameObject.SetActive(true);
+            canvases[(int)CanvasID.GameUI].gameObject.SetActive(false);
+            canvases[(int)CanvasID.GameOverLost].gameObject.SetActive(true);
 
             lostPointsText.text = realScore.ToString();
             lostGameModeText.text = gameModeText();
@@ -896,9 +896,9 @@ public class GameManager : MonoBehaviour
     public void showSubmitWindow()
     {
         gamePhase = 6;
-        canvases[4].gameObject.SetActive(false); //you won't win this time 
-        canvases[3].gameObject.SetActive(false); //new highscore
-        canvases[6].gameObject.SetActive(true); // submit
+        canvases[(int)CanvasID.GameOverLost].gameObject.SetActive(false); //you won't win this time 
+        canvases[(int)CanvasID.GameOverWon].gameObject.SetActive(false); //new highscore
+        canvases[(int)CanvasID.SubmitScore].gameObject.SetActive(true); // submit
 
         //WEBHIGH
         submitScoreText.text = realScore.ToString();
@@ -1021,9 +1021,9 @@ public class GameManager : MonoBehaviour
             }
             yield return StartCoroutine(showWeekly());
 
-            canvases[1].gameObject.SetActive(false);
-            canvases[6].gameObject.SetActive(false);
-            canvases[7].gameObject.SetActive(true);
+            canvases[(int)CanvasID.MainMenu].gameObject.SetActive(false);
+            canvases[(int)CanvasID.SubmitScore].gameObject.SetActive(false);
+            canvases[(int)CanvasID.HighscoreList].gameObject.SetActive(true);
 
             highscoresModeText.text = gameModeText();
         }
