@@ -323,7 +323,7 @@ namespace UnityEngine
     // kept in a file outside the repo, so they survive a restart
     public static class PlayerPrefs
     {
-        private static string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "findball", "playerprefs.txt");
+        private static string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "findball", "playerprefs.txt");
         private static Dictionary<string, int> values;
 
         public static string path
